@@ -53,8 +53,8 @@ namespace MyLoggerTests
             Logger.AllLog("all {0}", id);
 
             MatchCollection lines = Regex.Matches(ReadMainLog(), @"(\w+) all " + id);
-            Assert.Equal(new[] { "DEBUG", "WARN", "INFO" }, new[] { lines[0].Groups[1].Value, lines[1].Groups[1].Value, lines[2].Groups[1].Value });
             Assert.Equal(3, lines.Count);
+            Assert.Equal(new[] { "DEBUG", "WARN", "INFO" }, new[] { lines[0].Groups[1].Value, lines[1].Groups[1].Value, lines[2].Groups[1].Value });
         }
 
         [Fact]

@@ -41,16 +41,16 @@ namespace MaskInspectionTool
             #region Public-Method
 
             /// <summary>
-            /// The message is formatted once here, and the result is then passed on as a format
-            /// string with no arguments.
+            /// The message is formatted once here, and the result is then passed on as the one
+            /// value of a "{0}" format, so its braces are not read as a format again.
             /// </summary>
             public static void AllLog(string str, params object[] args)
             {
                 string strSrc = MyStrFormat(str, args);
 
-                ComLog(strSrc);
-                DebugLog(strSrc);
-                ValLog(strSrc);
+                ComLog("{0}", strSrc);
+                DebugLog("{0}", strSrc);
+                ValLog("{0}", strSrc);
             }
 
             /// <summary>
@@ -183,17 +183,18 @@ namespace MaskInspectionTool
                 try
                 {
                     Directory.CreateDirectory(strDir);
-                    System.IO.TextWriter writer = System.IO.File.AppendText(strFile);
-                    DateTime dateTimeTmp = DateTime.Now;
-                    // Each line begins with a zero-padded timestamp with three-digit milliseconds,
-                    // followed by a comma and the message.
-                    string strDateTmp = string.Format("{0:D4}/{1:D2}/{2:D2},{3:D2}:{4:D2}:{5:D2}.{6:D3}",
-                        dateTimeTmp.Year, dateTimeTmp.Month, dateTimeTmp.Day,
-                        dateTimeTmp.Hour, dateTimeTmp.Minute, dateTimeTmp.Second, dateTimeTmp.Millisecond);
-                    writer.Write(strDateTmp);
-                    writer.WriteLine("," + strSrc);
-                    writer.Flush();
-                    writer.Close();
+                    using (System.IO.TextWriter writer = System.IO.File.AppendText(strFile))
+                    {
+                        DateTime dateTimeTmp = DateTime.Now;
+                        // Each line begins with a zero-padded timestamp with three-digit milliseconds,
+                        // followed by a comma and the message.
+                        string strDateTmp = string.Format("{0:D4}/{1:D2}/{2:D2},{3:D2}:{4:D2}:{5:D2}.{6:D3}",
+                            dateTimeTmp.Year, dateTimeTmp.Month, dateTimeTmp.Day,
+                            dateTimeTmp.Hour, dateTimeTmp.Minute, dateTimeTmp.Second, dateTimeTmp.Millisecond);
+                        writer.Write(strDateTmp);
+                        writer.WriteLine("," + strSrc);
+                        writer.Flush();
+                    }
                 }
                 catch (System.Exception e)
                 {
@@ -215,15 +216,16 @@ namespace MaskInspectionTool
                 try
                 {
                     Directory.CreateDirectory(strDir);
-                    System.IO.TextWriter writer = System.IO.File.AppendText(strNewFile);
-                    DateTime dateTimeTmp = DateTime.Now;
-                    string strDateTmp = string.Format("{0:D4}/{1:D2}/{2:D2},{3:D2}:{4:D2}:{5:D2}.{6:D3}",
-                        dateTimeTmp.Year, dateTimeTmp.Month, dateTimeTmp.Day,
-                        dateTimeTmp.Hour, dateTimeTmp.Minute, dateTimeTmp.Second, dateTimeTmp.Millisecond);
-                    writer.Write(strDateTmp);
-                    writer.WriteLine("," + strSrc);
-                    writer.Flush();
-                    writer.Close();
+                    using (System.IO.TextWriter writer = System.IO.File.AppendText(strNewFile))
+                    {
+                        DateTime dateTimeTmp = DateTime.Now;
+                        string strDateTmp = string.Format("{0:D4}/{1:D2}/{2:D2},{3:D2}:{4:D2}:{5:D2}.{6:D3}",
+                            dateTimeTmp.Year, dateTimeTmp.Month, dateTimeTmp.Day,
+                            dateTimeTmp.Hour, dateTimeTmp.Minute, dateTimeTmp.Second, dateTimeTmp.Millisecond);
+                        writer.Write(strDateTmp);
+                        writer.WriteLine("," + strSrc);
+                        writer.Flush();
+                    }
                 }
                 catch (System.Exception e)
                 {
@@ -253,9 +255,10 @@ namespace MaskInspectionTool
                 catch (Exception)
                 {
                     string sttmp = "";
-                    foreach (object obj in args)
+                    // A lone null argument arrives as a null array; a null value is shown as "[]".
+                    foreach (object obj in args ?? new object[] { null })
                     {
-                        sttmp += "[" + obj.ToString() + "]";
+                        sttmp += "[" + obj + "]";
                     }
                     stEnd = format + " << " + sttmp;
                 }

@@ -61,8 +61,13 @@ namespace MyLoggerTests
         public void MismatchedFormat_IsLoggedWithItsValuesAppended()
         {
             Logger.ErrorLog("x={0} y={1} " + id, 5);
+            Logger.ErrorLog("x={0} y={1} z={2} " + id, 5, null);
+            Logger.ErrorLog("n={0} " + id, null);
 
-            Assert.Contains("ERROR x={0} y={1} " + id + " << [5]", ReadMainLog());
+            string text = ReadMainLog();
+            Assert.Contains("ERROR x={0} y={1} " + id + " << [5]", text);
+            Assert.Contains("ERROR x={0} y={1} z={2} " + id + " << [5][]", text);
+            Assert.Contains("ERROR n={0} " + id + " << []", text);
         }
 
         [Fact]

@@ -178,8 +178,7 @@ namespace MaskInspectionTool
             static private void AddTxtToFile(string strFile, string strSrc)
             {
 
-                string strDir = "";
-                strDir = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(strFile));
+                string strDir = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(strFile));
                 try
                 {
                     Directory.CreateDirectory(strDir);
@@ -210,8 +209,7 @@ namespace MaskInspectionTool
             static private void AddTxtToFileTmp(string strFile, string strSrc)
             {
 
-                string strDir = "";
-                strDir = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(strFile));
+                string strDir = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(strFile));
                 string strNewFile = strDir + "\\TemoraryDump.log";
                 try
                 {
